@@ -28,7 +28,7 @@ namespace UpdaterX
             switch (argv.GetUpperBound(0))
             {
                 case 0:
-                    MessageBox.Show("Arguments de ligne de commande manquants...." + MessageBoxIcon.Information);
+                    MessageBox.Show("Arguments de ligne de commande manquants....", "", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     Application.Exit();
                     return;
                 case 2:
@@ -37,7 +37,7 @@ namespace UpdaterX
                     RepertoireFtp = argv[2].ToString().ToString();
                     break;
                 default:
-                    MessageBox.Show("Nombre d'arguments de ligne de commande trop élevé...." + MessageBoxIcon.Information);
+                    MessageBox.Show("Nombre d'arguments de ligne de commande trop élevé....", "", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     Application.Exit();
                     return;
             }
@@ -250,7 +250,7 @@ namespace UpdaterX
             }
             else
             {
-                MessageBox.Show("Des erreurs sont survenus pendant la copie...." + MessageBoxIcon.Error);
+                MessageBox.Show("Des erreurs sont survenus pendant la copie....", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.Exit();
             }
         }
