@@ -22,7 +22,7 @@ namespace UpdaterX
         public static void getManifestConfig() // Begins process after Main has been called. This function gathers the manifest list.
         {
              tempPath = Path.GetTempPath() + "/" + "NitroUpdater";   // need to access later to erase temp folder.
-            SysRawPath = @"http://updates.example/dev/Nitro/SysRaw";  // use this link to download manifest and sys files.
+            SysRawPath = @"https://updates.example/dev/Nitro/SysRaw";  // use this link to download manifest and sys files.
             // first download the Manifest list. - - - - - -
             System.IO.Directory.CreateDirectory(tempPath); // this will create the folder since it wont exist on first try.
             My.MyProject.Computer.Network.DownloadFile(SysRawPath + "/" + "mConfig.txt", tempPath + "/" + "mConfig.txt");

@@ -1,7 +1,7 @@
-# Stand-in des serveurs de mise a jour (FTP, HTTP et HTTPS de updates.example et ftp.example),
+# Stand-in des serveurs de mise a jour (FTP et HTTPS de updates.example et ftp.example),
 # pour essayer et tester UpdaterX et NitroUpdater sur cette machine. Ce n'est pas le vrai serveur.
 # Usage (root, avec /usr/bin/python3 pour pyftpdlib) : python3 serveurs.py DOSSIER [PORTS_FTP]
-# Sert DOSSIER en HTTP (80), en HTTPS (443) et en FTP sur PORTS_FTP ("22,21" par defaut, "" pour aucun).
+# Sert DOSSIER en HTTPS (443) et en FTP sur PORTS_FTP ("22,21" par defaut, "" pour aucun).
 import functools, http.server, os, ssl, subprocess, sys, threading
 from pyftpdlib.authorizers import DummyAuthorizer
 from pyftpdlib.handlers import FTPHandler
@@ -29,13 +29,11 @@ if not os.path.exists(cert):
 subprocess.run(["cert-sync", "--user", cert], check=True, capture_output=True)
 
 gestionnaire = functools.partial(http.server.SimpleHTTPRequestHandler, directory=dossier)
-for port, tls in ((80, False), (443, True)):
-    serveur = http.server.ThreadingHTTPServer(("127.0.0.1", port), gestionnaire)
-    if tls:
-        contexte = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-        contexte.load_cert_chain(cert, cle)
-        serveur.socket = contexte.wrap_socket(serveur.socket, server_side=True)
-    threading.Thread(target=serveur.serve_forever, daemon=True).start()
+serveur = http.server.ThreadingHTTPServer(("127.0.0.1", 443), gestionnaire)
+contexte = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+contexte.load_cert_chain(cert, cle)
+serveur.socket = contexte.wrap_socket(serveur.socket, server_side=True)
+threading.Thread(target=serveur.serve_forever, daemon=True).start()
 
 autorisations = DummyAuthorizer()
 autorisations.add_user("FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER", dossier, perm="elr")

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Tests de bout en bout : UpdaterX.exe et NitroUpdater.exe construits dans src/bin, contre le stand-in
-# stubs/serveurs.py (root : ports 21, 22, 80, 443 et /etc/hosts), sous Xvfb, xdotool cliquant les boutons.
+# stubs/serveurs.py (root : ports 21, 22, 443 et /etc/hosts), sous Xvfb, xdotool cliquant les boutons.
 set -u
 racine=$(cd "$(dirname "$0")/.." && pwd)
 T=$(mktemp -d)
@@ -91,7 +91,7 @@ lancer() { # $1 : nom du test
     pkill -f "UpdaterX.exe|Tfs" 2>/dev/null
 }
 
-# Fichiers servis : Sources/ liste en FTP, Rep/Sources/ telecharge en HTTPS, dev/Nitro/SysRaw/ en HTTP.
+# Fichiers servis : Sources/ liste en FTP, Rep/Sources/ telecharge en HTTPS, dev/Nitro/SysRaw/ aussi.
 mkdir -p "$T/srv/Sources" "$T/srv/dev/Nitro/SysRaw/sous" && ln -s . "$T/srv/Rep"
 echo 'class Tfs { static void Main() { System.IO.File.WriteAllText("lance.txt", "ok"); } }' > "$T/Tfs.cs"
 mcs -out:"$T/srv/Sources/Tfs.exe" "$T/Tfs.cs" >/dev/null
