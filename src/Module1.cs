@@ -25,6 +25,7 @@ namespace UpdaterX
             SysRawPath = @"https://updates.example/dev/Nitro/SysRaw";  // use this link to download manifest and sys files.
             // first download the Manifest list. - - - - - -
             System.IO.Directory.CreateDirectory(tempPath); // this will create the folder since it wont exist on first try.
+            File.Delete(tempPath + "/" + "mConfig.txt"); // left behind by a run that stopped on a failed download.
             My.MyProject.Computer.Network.DownloadFile(SysRawPath + "/" + "mConfig.txt", tempPath + "/" + "mConfig.txt");
             // then read the Mconfig.txt file list to determine which files need to be downloded and updated. - - - - - -
             StreamReader sr = new StreamReader(tempPath + "/" + "mConfig.txt"); // access temp directory.
@@ -48,8 +49,10 @@ namespace UpdaterX
             {
                 return; // entry points outside the nitro directory, leave it alone.
             }
-            File.Delete(target); // delete file before downloading a new copy
-            My.MyProject.Computer.Network.DownloadFile(SysRawPath + "/" + fName, target);
+            string tempFile = tempPath + "/" + Path.GetFileName(target); // download into the temp folder first, a failed download leaves the old file.
+            My.MyProject.Computer.Network.DownloadFile(SysRawPath + "/" + fName, tempFile);
+            File.Delete(target); // delete file before moving the new copy in
+            File.Move(tempFile, target);
         }
 
         private static string resolveTarget(string fName) // Full path of a manifest entry, or null if it lies outside the nitro directory.

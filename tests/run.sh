@@ -78,7 +78,9 @@ test_arguments_manquants() {
 
 test_nitro() {
     rm -rf "$T/nitro" && mkdir -p "$T/nitro/sous" && cd "$T/nitro" || return 1
-    echo ancien > a.txt; echo ancien > sous/b.txt; echo garde > c.txt
+    echo ancien > a.txt; echo ancien > sous/b.txt; echo garde > c.txt; echo ancien > manque.txt
+    printf 'manque.txt\r\n' > "$T/srv/dev/Nitro/SysRaw/mConfig.txt" # absent du serveur : l'ancien reste
+    mono "$racine/src/bin/NitroUpdater.exe" "$T/nitro" >/dev/null 2>&1; verifie grep -q ancien manque.txt || return 1
     printf 'a.txt\r\n\r\nsous/b.txt\r\n../dehors.txt\r\n%s\r\n' "$T/absolu.txt" > "$T/srv/dev/Nitro/SysRaw/mConfig.txt"
     verifie mono "$racine/src/bin/NitroUpdater.exe" "$T/nitro" &&
     verifie cmp a.txt "$T/srv/dev/Nitro/SysRaw/a.txt" && verifie cmp sous/b.txt "$T/srv/dev/Nitro/SysRaw/sous/b.txt" &&
