@@ -15,6 +15,8 @@ namespace UpdaterX
         public static string RepertoireFtp = "";
         // Chemins de fichiers
         public static string DirectoryPath = Application.ExecutablePath;
+        // Téléchargements lancés et pas encore terminés
+        private int TelechargementsEnCours = 0;
 
         public FrmMain()
         {
@@ -115,10 +117,7 @@ namespace UpdaterX
             WebClient client = new WebClient();
             // Specify a progress notification handler.
             client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(wc_DownloadProgressChanged);
-            if (FileNameToDownload == "Tfs.exe")
-            {
-                client.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(wc_DownloadFileCompleted);
-            }
+            client.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(wc_DownloadFileCompleted);
             try
             {
                 Directory.CreateDirectory(Environment.CurrentDirectory + "\\tmp");
@@ -131,6 +130,7 @@ namespace UpdaterX
                 Uri toto = new Uri(address + FileNameToDownload);
                 if (FileNameToDownload != "Help")
                 {
+                    TelechargementsEnCours = TelechargementsEnCours + 1;
                     client.DownloadFileAsync(toto, destination);
                 }
 
@@ -234,8 +234,14 @@ namespace UpdaterX
 
         private void wc_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             if (e.Error == null)
             {
+                TelechargementsEnCours = TelechargementsEnCours - 1;
+                if (TelechargementsEnCours > 0)
+                {
+                    return; // d'autres fichiers sont encore en cours de téléchargement
+                }
                 DeletePreviousFilesAndTmpDirectory();
 
                 MessageBox.Show("Téléchargement terminé, lancement de l'application", "Téléchargement terminé");
@@ -250,7 +256,7 @@ namespace UpdaterX
             }
             else
             {
-                MessageBox.Show("Des erreurs sont survenus pendant la copie....", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Des erreurs sont survenus pendant la copie....\n\r" + e.Error.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.Exit();
             }
         }

@@ -57,6 +57,7 @@ mise_a_jour() { # Ok, puis OK sur la boite de fin de telechargement
 test_mise_a_jour() {
     mise_a_jour &&
     verifie cmp Tfs.exe "$T/srv/Sources/Tfs.exe" && verifie cmp Second.dll "$T/srv/Sources/Second.dll" &&
+    verifie cmp Gros.dat "$T/srv/Sources/Gros.dat" &&
     verifie [ -e doc.pdf -a -e MAJ.bat -a -e UpdaterX.exe ] && verifie [ ! -e Ancien.dll -a ! -e tmp -a ! -e Help ] &&
     verifie [ -z "$(pgrep -x -r R,S,D Tfs)" ] &&
     for i in $(seq 20); do [ -e lance.txt ] && return 0; sleep 0.5; done && verifie [ -e lance.txt ]
@@ -98,6 +99,7 @@ mkdir -p "$T/srv/Sources" "$T/srv/dev/Nitro/SysRaw/sous" && ln -s . "$T/srv/Rep"
 echo 'class Tfs { static void Main() { System.IO.File.WriteAllText("lance.txt", "ok"); } }' > "$T/Tfs.cs"
 mcs -out:"$T/srv/Sources/Tfs.exe" "$T/Tfs.cs" >/dev/null
 echo nouveau > "$T/srv/Sources/Second.dll"; echo aide > "$T/srv/Sources/Help"
+head -c 50M /dev/urandom > "$T/srv/Sources/Gros.dat" # encore en cours quand Tfs.exe est arrive
 echo nouveau-a > "$T/srv/dev/Nitro/SysRaw/a.txt"; echo nouveau-b > "$T/srv/dev/Nitro/SysRaw/sous/b.txt"
 echo dehors > "$T/srv/dev/Nitro/dehors.txt"
 
