@@ -45,7 +45,7 @@ namespace UpdaterX
             }
 
             NomProgramme = ProgrammeAppelant.Substring(0, ProgrammeAppelant.Length - 4);
-            foreach (Process ipProcess in Process.GetProcesses())
+            foreach (Process ipProcess in Process.GetProcessesByName(NomProgramme))
             {
                 if (ipProcess.ProcessName.ToUpper() == NomProgramme.ToUpper())
                 {
