@@ -47,10 +47,7 @@ namespace UpdaterX
             NomProgramme = ProgrammeAppelant.Substring(0, ProgrammeAppelant.Length - 4);
             foreach (Process ipProcess in Process.GetProcessesByName(NomProgramme))
             {
-                if (ipProcess.ProcessName.ToUpper() == NomProgramme.ToUpper())
-                {
-                    ipProcess.Kill();
-                }
+                ipProcess.Kill();
             }
             this.Size = new Size(895, 180);
             this.LblDownloading.Visible = false;
