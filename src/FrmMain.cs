@@ -35,8 +35,8 @@ namespace UpdaterX
                     return;
                 case 2:
                     // UpdaterX 1er param Programme
-                    ProgrammeAppelant = argv[1].ToString();
-                    RepertoireFtp = argv[2].ToString().ToString();
+                    ProgrammeAppelant = argv[1];
+                    RepertoireFtp = argv[2];
                     break;
                 default:
                     MessageBox.Show("Nombre d'arguments de ligne de commande trop élevé....", "", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -84,21 +84,15 @@ namespace UpdaterX
 
         private async Task<int> CopyFilesToMachine()
         {
-            List<string> ListeFilesFtp = null;
-            int fileIndex = 0;
-
-            ListeFilesFtp = ListeFileFtp();
+            List<string> ListeFilesFtp = ListeFileFtp();
             if (ListeFilesFtp.Count == 0)
             {
                 return 0;
             }
 
-            fileIndex = 0;
-            int result = 20;
-            PBar.Value = result;
+            PBar.Value = 20;
             foreach (string utilFile in ListeFilesFtp)
             {
-                fileIndex = fileIndex + 1;
                 this.LblMessage.Text = utilFile;
                 this.LblMessage.Refresh();
                 DownloadFiles(utilFile);
@@ -183,7 +177,6 @@ namespace UpdaterX
                     line = responseReader.ReadLine();
                 }
                 responseReader.Close();
-                responseReader = null;
 
                 return result;
             }
@@ -208,7 +201,6 @@ namespace UpdaterX
                         line = responseReader.ReadLine();
                     }
                     responseReader.Close();
-                    responseReader = null;
                     return result;
                 }
                 catch (Exception ex2)

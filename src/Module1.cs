@@ -35,8 +35,7 @@ namespace UpdaterX
             // open mConfig.txt, analysis file list, get rid of blank spaces and assign each file to a string
             for (int i = 0; i <= fList.Count - 1; i += 1)
             {
-                string hFile = fList[i];
-                downloadFile(hFile);
+                downloadFile(fList[i]);
             }
             fList.Clear(); // Dispose of list.
             cleanUp_End();
