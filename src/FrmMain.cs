@@ -14,7 +14,7 @@ namespace UpdaterX
         public static string ProgrammeAppelant = "";
         public static string RepertoireFtp = "";
         // Chemins de fichiers
-        public static string DirectoryPath = Application.ExecutablePath;
+        public static string ExecutablePath = Application.ExecutablePath;
         // Téléchargements lancés et pas encore terminés
         private int TelechargementsEnCours = 0;
 
@@ -118,11 +118,11 @@ namespace UpdaterX
                 {
                     return false;
                 }
-                Uri toto = new Uri(address + FileNameToDownload);
+                Uri fileUri = new Uri(address + FileNameToDownload);
                 if (FileNameToDownload != "Help")
                 {
                     TelechargementsEnCours = TelechargementsEnCours + 1;
-                    client.DownloadFileAsync(toto, destination);
+                    client.DownloadFileAsync(fileUri, destination);
                 }
 
                 return true;
